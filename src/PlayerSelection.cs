@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class PlayerSelection : MonoBehaviour
+{
+    // The skin chosen in the menu, an index into MainManger.playerMats.
+    public static int playerIndex;
+}
