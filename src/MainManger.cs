@@ -269,18 +269,18 @@ public class MainManger : MonoBehaviour
 
     public void UpdateStats()
     {
-        statsSliders.carsSlider.fillAmount = (float)carsDestroyed / (float)missions[missionIndex].carsToDestroy;
-        statsSliders.bikesSlider.fillAmount = (float)bikesDestroyed / (float)missions[missionIndex].bikesToDestroy;
-        statsSliders.civiliansSlider.fillAmount = (float)civiliansKilled / (float)missions[missionIndex].civiliansToKill;
-        statsSliders.gangsterSlider.fillAmount = (float)gangstersKilled / (float)missions[missionIndex].gangstersToKill;
+        statsSliders.carsSlider.fillAmount = (float)carsDestroyed / missions[missionIndex].carsToDestroy;
+        statsSliders.bikesSlider.fillAmount = (float)bikesDestroyed / missions[missionIndex].bikesToDestroy;
+        statsSliders.civiliansSlider.fillAmount = (float)civiliansKilled / missions[missionIndex].civiliansToKill;
+        statsSliders.gangsterSlider.fillAmount = (float)gangstersKilled / missions[missionIndex].gangstersToKill;
 
         // Overall progress is total events over total targets. For example, targets of 4 cars, 2
         // bikes, 2 civilians and 2 gangsters give 10. With 2 cars and 1 gangster done, that is
         // 3/10, so the bar shows 30 %.
-        statsSliders.progressSlider.fillAmount = (float)(carsDestroyed + bikesDestroyed + civiliansKilled + gangstersKilled) / ((float)missions[missionIndex].carsToDestroy + (float)missions[missionIndex].bikesToDestroy + (float)missions[missionIndex].civiliansToKill + (float)missions[missionIndex].gangstersToKill);
+        statsSliders.progressSlider.fillAmount = (float)(carsDestroyed + bikesDestroyed + civiliansKilled + gangstersKilled) / (missions[missionIndex].carsToDestroy + missions[missionIndex].bikesToDestroy + missions[missionIndex].civiliansToKill + missions[missionIndex].gangstersToKill);
         percentage = statsSliders.progressSlider.fillAmount * 100;
-        progressText.text = percentage.ToString("F0") + (" %").ToString();
-        progressTextNew.text = percentage.ToString("F0") + (" %").ToString();
+        progressText.text = percentage.ToString("F0") + " %";
+        progressTextNew.text = percentage.ToString("F0") + " %";
         // This is an else-if chain, so one call can start at most one milestone. Going from 0 to
         // 55 % sets only the 3 % flag, and the 30 % and 50 % milestones then fire on later calls.
         // Each flag makes its milestone show only once per scene.
