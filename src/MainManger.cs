@@ -64,7 +64,7 @@ public class MainManger : MonoBehaviour
         missionIndex = MainMenuHandler.missionNum;
         UpdateSwing_Web();
         GameControl.driving = false;
-        // The rope button is enabled after 480 seconds of unscaled play time. Invoke follows
+        // The rope button is enabled after 480 seconds of play time. Invoke follows
         // Time.timeScale, so freezes delay it.
         Invoke("EnableRopeBtn", 480f);
     }
@@ -335,12 +335,9 @@ public class MainManger : MonoBehaviour
     {
         // The reward callback runs only if the ad manager accepts the request. When it returns
         // false, the "no video" panel is shown instead.
-        if (AdsManagerCustom.instance.ShowUnityAds_RewardedVideo(() => {
+        if (!AdsManagerCustom.instance.ShowUnityAds_RewardedVideo(() => {
             videoReward(name);
         }))
-        {
-        }
-        else
         {
             noVideoPanel.SetActive(true);
         }
